@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using CallAceWhist.Enums.Bids;
 using CallAceWhist.Enums.Card;
 using UnityEngine;
 using System.Linq;

@@ -97,7 +97,7 @@ public class GameController : MonoBehaviour
     {
         points = new int[4];
 
-        Card[] deck = Card.GetDeck();
+        Card[] deck = Card.GetDeck(3);
         for (int i = 0; i < deck.Length; i++)
         {
             GameObject card = GameObject.Instantiate(cardPrefab, transform);

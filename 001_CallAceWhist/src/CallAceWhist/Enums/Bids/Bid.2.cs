@@ -2,7 +2,6 @@ namespace CallAceWhist.Enums.Bids
 {
     using System;
     using System.Collections.Generic;
-    using Extensions;
 
     /// <summary>
     /// Defines bid.

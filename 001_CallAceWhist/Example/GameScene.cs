@@ -72,6 +72,7 @@ public static class GameScene
         var source = music.gameObject.AddComponent<AudioSource>();
         source.clip = new AudioClip("music");
         music.clips = Clips.Select(c => new AudioClip(c)).ToArray();
+        music.gameObject.AddComponent<CardPlaySounds>();
 
         var menu = Child("Menu", canvas);
         new GameObject("MainMenuToggler").AddComponent<MainMenuToggler>().target = menu.gameObject;

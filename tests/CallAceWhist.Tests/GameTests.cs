@@ -68,17 +68,23 @@ public class GameTests
         Until(() => MyTurn(State.Stage.Declaration) && Buttons.Count > 0);
     }
 
-    /// <summary>Deals seat 0 these cards as a stacked deck would, swapped with others of its cards.</summary>
+    /// <summary>Deals seat 0 these cards as a stacked deck would, swapped with others of its cards, at its turn.</summary>
     static void Give(params string[] cards)
     {
         var wanted = cards.Select(C).ToList();
-        foreach (var card in wanted)
+        foreach (var card in wanted.Where(c => !Game.Hands[0].Contains(c)))
         {
-            int holder = Array.FindIndex(Game.Hands, h => h.Contains(card));
-            if (holder <= 0) continue;
             var spare = Game.Hands[0].First(c => !wanted.Contains(c));
-            Game.Hands[holder][Game.Hands[holder].IndexOf(card)] = spare;
+            var holder = Game.Hands.FirstOrDefault(h => h.Contains(card));
             Game.Hands[0][Game.Hands[0].IndexOf(spare)] = card;
+            if (holder != null)
+            {
+                holder[holder.IndexOf(card)] = spare;
+                continue;
+            }
+            var exchange = Game.Exchange.Select(c => c.Equals(card) ? spare : c).Reverse().ToList();
+            Game.Exchange.Clear();
+            exchange.ForEach(Game.Exchange.Push);
         }
     }
 

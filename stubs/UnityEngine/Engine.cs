@@ -19,7 +19,7 @@ namespace UnityEngine
         static bool loading;
         internal static string sceneName, pendingScene;
 
-        public const float FrameTime = 1 / 30f;
+        internal const float FrameTime = 1 / 30f;
         public static float Time { get; private set; }
         public static bool Quit { get; internal set; }
         /// <summary>The names of the clips played, for the screen to show and clear.</summary>

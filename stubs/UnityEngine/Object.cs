@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 

@@ -306,6 +306,8 @@ public class GameTests
         int speaker = -1;
         GameController.i.OnUpdateGame += (move, player) => speaker = player;
         Click("Play");
+        Until(() => speaker > 0 || MyTurn(State.Stage.Bidding) && Buttons.Count > 0);
+        if (speaker <= 0) Click("Pass");
         Until(() => speaker > 0);
         Until(() => Screen.Contains(GameController.i.GetPlayerName(speaker) + " says: "), 1);
         float shown = Time.time;

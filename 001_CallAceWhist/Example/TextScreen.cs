@@ -45,10 +45,10 @@ public static class TextScreen
         spots.Add(("Deck", controller.deck));
         for (int i = 0; i < 4; i++) spots.Add((controller.GetPlayerName(i) + " - tricks", controller.tricks[i]));
 
-        var cards = Engine.Find<CardComponent>().ToList();
+        var cards = Engine.Find<CardComponent>().ToLookup(c => Nearest(c, spots));
         foreach (var (name, spot) in spots)
         {
-            var here = cards.Where(c => Nearest(c, spots) == spot).OrderBy(c => Along(c.transform.position - spot.position, spot.TransformDirection(Vector3.left))).ToList();
+            var here = cards[spot].OrderBy(c => Along(c.transform.position - spot.position, spot.TransformDirection(Vector3.left))).ToList();
             if (here.Count == 0) continue;
             var up = here.Where(FaceUp).Select(c => c.transform.position.y - spot.position.y > 0.09f ? $"[{Name(c)}]" : Name(c)).ToList();
             int down = here.Count - up.Count;
@@ -60,7 +60,7 @@ public static class TextScreen
     static Transform Nearest(CardComponent card, List<(string name, Transform spot)> spots) =>
         spots.OrderBy(s => Distance(card.transform.position, s.spot.position)).First().spot;
 
-    static float Distance(Vector3 a, Vector3 b) => (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.z - b.z) * (a.z - b.z) + (a.y - b.y) * (a.y - b.y));
+    public static float Distance(Vector3 a, Vector3 b) => MathF.Sqrt(Along(a - b, a - b));
 
     static float Along(Vector3 a, Vector3 axis) => a.x * axis.x + a.y * axis.y + a.z * axis.z;
 

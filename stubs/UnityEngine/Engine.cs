@@ -65,7 +65,7 @@ namespace UnityEngine
             }
             foreach (var b in Behaviours().Where(b => b.started).ToList())
             {
-                if (!b.gameObject.destroyed && b.gameObject.activeInHierarchy) Call(b, "Update");
+                if (b.gameObject.activeInHierarchy) Call(b, "Update");
             }
             foreach (var c in coroutines.ToList())
             {
@@ -86,7 +86,7 @@ namespace UnityEngine
         }
 
         static IEnumerable<MonoBehaviour> Behaviours() =>
-            Objects.ToList().SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.awoken);
+            Objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.awoken);
 
         static IEnumerable<GameObject> Tree(GameObject root) =>
             new[] { root }.Concat(root.transform.children.SelectMany(c => Tree(c.gameObject)));

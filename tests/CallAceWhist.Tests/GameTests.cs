@@ -99,10 +99,8 @@ public class GameTests
         Assert.Equal("Play Rules Music ON Sound ON Quit", string.Join(" ", Buttons));
         Camera.main.transform.position = new Vector3(5, 5, 5);
         Frames(60);
-        Assert.True(Distance(Camera.main.transform.position, GameController.i.CameraTarget.position) < 0.01f);
+        Assert.True(TextScreen.Distance(Camera.main.transform.position, GameController.i.CameraTarget.position) < 0.01f);
     }
-
-    static float Distance(Vector3 a, Vector3 b) => MathF.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) + (a.z - b.z) * (a.z - b.z));
 
     [Fact]
     public void PlayDealsANewGameWithSeatZerosHandFaceUp()
@@ -123,7 +121,7 @@ public class GameTests
             Assert.Contains(name + " - hand:", Screen);
         }
         Assert.DoesNotContain("[1] Play", Screen);
-        Assert.True(Distance(Camera.main.transform.position, GameController.i.CameraTarget.position) < Distance(menuCamera, GameController.i.CameraTarget.position) / 10);
+        Assert.True(TextScreen.Distance(Camera.main.transform.position, GameController.i.CameraTarget.position) < TextScreen.Distance(menuCamera, GameController.i.CameraTarget.position) / 10);
     }
 
     [Fact]

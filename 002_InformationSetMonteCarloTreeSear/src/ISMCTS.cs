@@ -98,7 +98,7 @@ namespace InformationSetMonteCarloTreeSearch
                 currentState = rootState.Clone();
                 currentState.DeterminizeFromPlayersPerspective(currentState.GetCurrentPlayer(), selfDeterminize);
 
-                possibleMoves = rootState.GetAvailableMoves();
+                possibleMoves = currentState.GetAvailableMoves();
 
                 OnVisitNode?.Invoke(currentNode.guid, currentNode.GetUCTScore(explorationFactor), currentNode.Visits);
                 Sleep();
@@ -112,11 +112,14 @@ namespace InformationSetMonteCarloTreeSearch
             IterationsPerformed = i;
             TimeTaken = (DateTime.Now - startTimestamp).TotalSeconds;
 
-            // With no children no move was expanded, and the caller gets default(T).
-            if (rootNode.Children.Length < 1) return default;
+            // Self-determinized iterations also expand moves of sampled hands, so only children whose
+            // move is legal in the real root compete. With none, the caller gets default(T).
+            var rootMoveIds = rootState.GetAvailableMoves().Select(m => m.MoveID()).ToList();
+            var legalChildren = rootNode.Children.Where(c => rootMoveIds.Contains(c.LastMove.MoveID())).ToArray();
+            if (legalChildren.Length < 1) return default;
 
-            Node<T> mostVisited = rootNode.Children[0];
-            foreach (var child in rootNode.Children)
+            Node<T> mostVisited = legalChildren[0];
+            foreach (var child in legalChildren)
             {
                 // Ties keep the earliest child; visits are used instead of score because they are
                 // steadier.

@@ -41,6 +41,7 @@ public class CardComponent : MonoBehaviour
     private void OnDestroy()
     {
         GameController.i.OnUpdateGame -= OnUpdateGame;
+        Destroy(meshRenderer.sharedMaterial);
     }
 
     void OnUpdateGame(Move move, int player)
@@ -97,7 +98,7 @@ public class CardComponent : MonoBehaviour
                 // Before the exchange resolves, the exchange shows 3 cards, topped up from the
                 // head of the list.
                 int take = 3 - game.Exchange.Count;
-                exchanged = remaining.Take(take);
+                exchanged = remaining.Take(take).ToList();
                 if(exchanged.Contains(card))
                 {
                     IEnumerable<Card> shown = game.Exchange.Concat(exchanged);
@@ -247,9 +248,9 @@ public class CardComponent : MonoBehaviour
             texture = textures[index];
         }
 
-        // Copies the material so each card keeps its own texture instead of changing the shared
-        // one.
-        meshRenderer.material = Instantiate(meshRenderer.material);
+        // Copies the shared material so each card keeps its own texture instead of changing the
+        // shared one; OnDestroy frees the copy.
+        meshRenderer.material = Instantiate(meshRenderer.sharedMaterial);
         meshRenderer.material.mainTexture = texture;
         this.card = card;
     }

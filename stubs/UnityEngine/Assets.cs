@@ -18,6 +18,9 @@ namespace UnityEngine
     public class MeshRenderer : Component
     {
         public Material material;
+
+        /// <summary>The renderer's own material; the stand-in makes no copy on reading material either.</summary>
+        public Material sharedMaterial => material;
     }
 
     public class AudioClip : Object

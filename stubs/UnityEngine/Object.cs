@@ -17,8 +17,11 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
             original is GameObject go ? (T)(Object)Engine.Clone(go, parent) : (T)original.MemberwiseClone();
 
-        /// <summary>Takes effect at the end of the frame.</summary>
-        public static void Destroy(Object obj) => Engine.Destroy((GameObject)obj);
+        /// <summary>Takes effect at the end of the frame; an asset such as a material holds nothing to free here.</summary>
+        public static void Destroy(Object obj)
+        {
+            if (obj is GameObject o) Engine.Destroy(o);
+        }
     }
 
     public sealed class GameObject : Object

@@ -219,6 +219,25 @@ public class GameTests
         Assert.Contains("partner", Engine.Sounds);
     }
 
+    [Fact]
+    public void TourneesTurnedUpCardLeavesTheExchangeForTheFirstTrickWinnersPile()
+    {
+        Load();
+        Click("Play");
+        Until(() => MyTurn(State.Stage.Bidding) && Buttons.Count > 0);
+        for (int i = 1; i < 4; i++) Game.Passed[i] = true;
+        Click(Buttons.Last(b => b.Contains("Tournee")));
+        var turnedUp = Name(Game.DiscardedCards.Peek());
+        Until(() => Line("Exchange:") == $"Exchange: {turnedUp} (2 face down)");
+        Click("Accept as Trump");
+        Click("1");
+        Until(() => Raised.Count == 13);
+        Click(Raised[0]);
+        Until(() => Game.TrickHistory.Count > 0);
+        string pile = GameController.i.GetPlayerName(Game.TrickHistory[0]) + " - tricks:";
+        Until(() => Line("Exchange:") == "Exchange: (2 face down)" && Line(pile).EndsWith("(5 face down)"), 20);
+    }
+
     /// <summary>Seat 0 bids highest, then takes the first button or plays the first raised card until the hand ends.</summary>
     static void PlayHand()
     {

@@ -17,14 +17,14 @@ public class SpeechBubble : MonoBehaviour {
 
 	private void Awake() {
 		text = GetComponentInChildren<TextMeshProUGUI>();
-		ResetStuff();
+		Hide();
 	}
 
 	private void Start() {
 		GameController.i.OnUpdateGame += OnUpdateGame;
 	}
 
-	private void ResetStuff() {
+	private void Hide() {
 		// Parking the bubble well past the screen corner hides it without deactivating it.
 		targetPos = new Vector3(Screen.width + 1000, Screen.height + 1000);
 		scrollview.SetActive(true);
@@ -55,21 +55,21 @@ public class SpeechBubble : MonoBehaviour {
 	}
 
 	private IEnumerator Bubble(Move move, int player) {
-		ResetStuff();
-		var array = move.AIComments().ToArray();
-		if (array.Length < 1) yield break;
-		var res = array[Random.Range(0, array.Length)];
+		Hide();
+		var comments = move.AIComments().ToArray();
+		if (comments.Length < 1) yield break;
+		var comment = comments[Random.Range(0, comments.Length)];
 		// Empty strings in a comment list mean staying silent, so they weight the chance of saying
 		// nothing.
-		if (res == "") yield break;
+		if (comment == "") yield break;
 		// Avatars are indexed from seat 1, so seat 1 maps to avatar 0.
 		var avatar = AvatarSpawner.i.spawnedAvatars[player - 1];
 		Vector2 playerPos = Camera.main.WorldToScreenPoint(avatar.Head.position);
 		Music.Play("dialogue");
 		targetPos = playerPos;
 		scrollview.SetActive(false);
-		text.text = res;
+		text.text = comment;
 		yield return new WaitForSeconds(3);
-		ResetStuff();
+		Hide();
 	}
 }

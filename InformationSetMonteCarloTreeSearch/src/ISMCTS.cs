@@ -34,22 +34,22 @@ namespace InformationSetMonteCarloTreeSearch
         public delegate void OnCreateNodeDelegate(Guid newNode, Guid parent);
         public delegate void OnVisitNodeDelegate(Guid node, double UCTScore, int visits);
 
-        public ISMCTS(IState<T> state, double timeLimit, int iterations, double explorationChance = 0.7, int selfDetermineIterations = 0, double selfDetermineTime = 0)
+        public ISMCTS(IState<T> state, double timeLimit, int iterations, double explorationFactor = 0.7, int selfDetermineIterations = 0, double selfDetermineTime = 0)
         {
             rootState = state;
             iterationLimit = iterations;
             this.timeLimit = timeLimit;
             this.selfDetermineTime = selfDetermineTime;
             this.selfDetermineIterations = selfDetermineIterations;
-            explorationFactor = explorationChance;
+            this.explorationFactor = explorationFactor;
             random = new Random();
         }
 
-        public ISMCTS(IState<T> state, double timeLimit, double explorationChance = 0.7, double selfDetermineTime = 0) : this(state, timeLimit, int.MaxValue, explorationChance, 0, selfDetermineTime)
+        public ISMCTS(IState<T> state, double timeLimit, double explorationFactor = 0.7, double selfDetermineTime = 0) : this(state, timeLimit, int.MaxValue, explorationFactor, 0, selfDetermineTime)
         {
         }
 
-        public ISMCTS(IState<T> state, int iterations, double explorationChance = 0.7, int selfDetermineIterations = 0) : this(state, double.PositiveInfinity, iterations, explorationChance, selfDetermineIterations, 0)
+        public ISMCTS(IState<T> state, int iterations, double explorationFactor = 0.7, int selfDetermineIterations = 0) : this(state, double.PositiveInfinity, iterations, explorationFactor, selfDetermineIterations, 0)
         {
         }
 
@@ -67,7 +67,7 @@ namespace InformationSetMonteCarloTreeSearch
 
         public T Run()
         {
-            // The root has no move and player -1, which tells Backpropogate to skip its update.
+            // The root has no move and player -1, which tells Backpropagate to skip its update.
             var rootNode = new Node<T>(null, default, -1);
 
             OnCreateNode?.Invoke(rootNode.guid, Guid.Empty);
@@ -106,7 +106,7 @@ namespace InformationSetMonteCarloTreeSearch
                 SelectChild();
                 ExpandTree();
                 Simulate();
-                Backpropogate();
+                Backpropagate();
             }
 
             IterationsPerformed = i;
@@ -201,7 +201,7 @@ namespace InformationSetMonteCarloTreeSearch
             Sleep();
         }
 
-        private void Backpropogate()
+        private void Backpropagate()
         {
             while (currentNode != null)
             {

@@ -109,12 +109,12 @@ namespace CallAceWhist {
 			Declarer = -1;
 			Trump = Suit.None;
 			PartnerAce = Suit.None;
-			Hands = new List<Card>[4];
+			Hands = new List<Card>[PLAYERS];
 			for (var i = 0; i < PLAYERS; i++) {
 				Hands[i] = new List<Card>();
 			}
 
-			TricksTaken = new int[4];
+			TricksTaken = new int[PLAYERS];
 			DiscardedCards = new Stack<Card>();
 			CurrentTrick = new List<Card>();
 			Exchange = new Stack<Card>();
@@ -122,7 +122,7 @@ namespace CallAceWhist {
 			TrickHistory = new List<int>();
 			suitVoids = new Dictionary<Suit, bool[]>();
 			foreach (var suit in SuitExtensions.MainSuits) {
-				suitVoids.Add(suit, new bool[4]);
+				suitVoids.Add(suit, new bool[PLAYERS]);
 			}
 			Partner = -1;
 
@@ -157,12 +157,11 @@ namespace CallAceWhist {
 					}
 				}
 			} else if (CurrentStage == Stage.Declaration) {
-				var suits = new List<Suit>();
-				suits.Add(Suit.Clubs);
-				suits.Add(Suit.Hearts);
-				suits.Add(Suit.Diamonds);
-				suits.Add(Suit.Spades);
-				var availableSuits = suits;
+				var availableSuits = new List<Suit>();
+				availableSuits.Add(Suit.Clubs);
+				availableSuits.Add(Suit.Hearts);
+				availableSuits.Add(Suit.Diamonds);
+				availableSuits.Add(Suit.Spades);
 				// Removing None is harmless, so only already chosen suits drop out.
 				availableSuits.Remove(Trump);
 				availableSuits.Remove(PartnerAce);
@@ -211,7 +210,7 @@ namespace CallAceWhist {
 				}
 			} else if (CurrentStage == Stage.Play) {
 				if (CurrentTrick.Count < 4) {
-					bool didDoMove = true;
+					bool noCardFollows = true;
 					Suit leadSuit = Suit.None;
 					if (CurrentTrick.Count > 0) {
 						leadSuit = CurrentTrick[0].suit;
@@ -225,12 +224,12 @@ namespace CallAceWhist {
 							// The holder of the partner ace must play it when its suit is led
 						} else if (card.suit == leadSuit || leadSuit == Suit.Joker) {
 							yield return new PlayCard(card);
-							didDoMove = false;
+							noCardFollows = false;
 						}
 					}
 
 					// With no card able to follow, any card in hand may be played.
-					if (didDoMove) {
+					if (noCardFollows) {
 						foreach (var currentCard in Hands[CurrentPlayer]) {
 							yield return new PlayCard(currentCard);
 						}
@@ -289,14 +288,14 @@ namespace CallAceWhist {
 			if (card.suit == PartnerAce && card.rank == Rank.Ace) Partner = CurrentPlayer;
 
 			if (CurrentTrick.Count == PLAYERS) {
-				var t = CurrentTrick.ToList();
+				var cardsBySeat = CurrentTrick.ToList();
 				// Rotates the trick so index i holds seat i's card, given the last card came from
 				// the current seat. Example: seat 1 plays fourth, so two rotations move its card
 				// to index 1.
 				for (var i = 0; i < 3 - CurrentPlayer; i++) {
-					var tmp = t[0];
-					t.RemoveAt(0);
-					t.Add(tmp);
+					var tmp = cardsBySeat[0];
+					cardsBySeat.RemoveAt(0);
+					cardsBySeat.Add(tmp);
 				}
 
 				int winner = -1;
@@ -305,16 +304,16 @@ namespace CallAceWhist {
 					winner = NextPlayer;
 				} else {
 					// Any trump overrides the lead suit when choosing the winner.
-					if (t.Any(t => t.suit == Trump)) {
+					if (cardsBySeat.Any(c => c.suit == Trump)) {
 						suit = Trump;
 					}
 
 					int max = 0;
 					for (var i = 0; i < PLAYERS; i++) {
-						if (t[i].suit == suit) {
-							if (winner < 0 || t[i].rank.GetValue(Bid) > max) {
+						if (cardsBySeat[i].suit == suit) {
+							if (winner < 0 || cardsBySeat[i].rank.GetValue(Bid) > max) {
 								winner = i;
-								max = t[i].rank.GetValue(Bid);
+								max = cardsBySeat[i].rank.GetValue(Bid);
 							}
 						}
 					}
@@ -358,7 +357,7 @@ namespace CallAceWhist {
 			if (Partner != Declarer && Partner >= 0) {
 				declaringTeam.Add(Partner);
 			}
-			for (var i = 0; i < 4; i++) {
+			for (var i = 0; i < PLAYERS; i++) {
 				if (!declaringTeam.Contains(i)) {
 					opposingTeam.Add(i);
 				}
@@ -405,10 +404,10 @@ namespace CallAceWhist {
 			CurrentStage = original.CurrentStage;
 			CurrentPlayer = original.CurrentPlayer;
 			Passed = original.Passed.ToArray();
-			Bid = original.Bid; // Already immutable, doens't need to be cloned
+			Bid = original.Bid; // Already immutable, doesn't need to be cloned
 			Declarer = original.Declarer;
-			Trump = original.Trump; // Already immutable, doens't need to be cloned
-			PartnerAce = original.PartnerAce; // Already immutable, doens't need to be cloned
+			Trump = original.Trump; // Already immutable, doesn't need to be cloned
+			PartnerAce = original.PartnerAce; // Already immutable, doesn't need to be cloned
 			Hands = original.Hands.Select(h => h.ToList()).ToArray();
 			TricksTaken = original.TricksTaken.ToArray();
 			DiscardedCards = new Stack<Card>(original.DiscardedCards);
@@ -452,8 +451,8 @@ namespace CallAceWhist {
 			}
 
 			// Hide cards in exchange
-			var f = Exchange.ToList();
-			shuffledCards.Add(f, null);
+			var exchange = Exchange.ToList();
+			shuffledCards.Add(exchange, null);
 			// Whoever received the exchanged cards knows them; everyone else sees them reshuffled.
 			int declarerOrPartner = Bid.attachment == Attachment.Halves ? Partner : Declarer;
 			if (perspectivePlayer != declarerOrPartner) {
@@ -462,7 +461,7 @@ namespace CallAceWhist {
 			var listShuffler = new ListShuffler<Card, Dictionary<Suit, bool>>(shuffledCards, LegalityChecker);
 			listShuffler.Shuffle();
 			// Rebuilding from the shuffled list copies the exchange back into the state.
-			Exchange = new Stack<Card>(f);
+			Exchange = new Stack<Card>(exchange);
 		}
 
 		/// <summary>
@@ -502,8 +501,7 @@ namespace CallAceWhist {
 			// Small trick bonus so the search still prefers taking tricks within equal point
 			// outcomes.
 			double tricksScore = GetTricksForPlayersTeam(perspectivePlayer) * .07;
-			var value = pointsScore + tricksScore;
-			return value;
+			return pointsScore + tricksScore;
 		}
 
 		bool IState<Move>.IsGameOver() {

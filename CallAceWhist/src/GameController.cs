@@ -213,9 +213,9 @@ public class GameController : MonoBehaviour
 
     void Think()
     {
-        // Search time budget: stage 0 gets more, forced or decided positions almost none, scaled
+        // Search time budget: bidding gets more, forced or decided positions almost none, scaled
         // by 0.7 to 1.5.
-        double mean = Game.CurrentStage == 0 ? 6 : 3;
+        double mean = Game.CurrentStage == State.Stage.Bidding ? 6 : 3;
         if (Game.IsGameDecided()) mean = 1;
         if (Game.GetMoves().Count() == 1) mean = 1;
         mean *= RandomRange(0.7, 1.5);

@@ -31,9 +31,9 @@ public class PlayerText : MonoBehaviour {
 			// Declarer is checked first, so a declarer who holds the called ace is labelled only
 			// as Declarer.
 			if (state.Declarer == player) {
-				playerTypeString = $"\nDeclarer";
+				playerTypeString = "\nDeclarer";
 			} else if (state.Partner == player) {
-				playerTypeString = $"\nPartner";
+				playerTypeString = "\nPartner";
 			}
 		}
 

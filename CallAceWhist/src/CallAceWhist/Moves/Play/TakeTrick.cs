@@ -26,7 +26,7 @@ namespace CallAceWhist.Moves.Play {
 		}
 
 		public override string HumanReadableName() {
-			return $"Take Trick";
+			return "Take Trick";
 		}
 
 		/// <summary>
